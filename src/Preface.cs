@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Preface : MonoBehaviour {
+	AsyncOperation loadingOperation;
+
+	// Use this for initialization
+	void Start () {
+		Screen.showCursor = false;
+		// Starts loading the "play" scene in the background.
+		loadingOperation = Application.LoadLevelAsync("play");
+	}
+}
