@@ -12,7 +12,7 @@ public class ActionFloat : MonoBehaviour {
 	void Update () {
 		Vector3 p = transform.position;
 		// y swings around the rest height by ±amplitude in world space.
-		p.y = origin + Mathf.Sin(Time.time) * amplitude;
+		p.y = origin + Mathf.Sin(Time.time * speed) * amplitude;
 		transform.position = p;
 	}
 }

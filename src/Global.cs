@@ -119,10 +119,10 @@ public class Global : MonoBehaviour {
 	private int ChooseEnemy() {
 		// The range of enemy prefab indexes grows with scene switches. With 4 cloud enemies and
 		// switches = 0, s = 1 and Range(0, 1) gives only index 0. With switches = 2, s = 3 and
-		// Range(0, 3) gives 0..2. The int Range excludes its upper end, so the last prefab index
-		// is never chosen.
+		// Range(0, 3) gives 0..2. The int Range excludes its upper end, so from switches = 3 on
+		// the last prefab index is in range too.
 		int s = this.switches + 1;
-		return UnityEngine.Random.Range(Mathf.Clamp(s - this.cloudEnemies.Length, 0, this.cloudEnemies.Length - 1), Mathf.Min(s, this.cloudEnemies.Length - 1));
+		return UnityEngine.Random.Range(Mathf.Clamp(s - this.cloudEnemies.Length, 0, this.cloudEnemies.Length - 1), Mathf.Min(s, this.cloudEnemies.Length));
 	}
 
     private void AdjustGaps(CircleCollider2D upper, CircleCollider2D lower) {
@@ -379,10 +379,9 @@ public class Global : MonoBehaviour {
 	public void SetItem(string item) {
 		switch(item) {
 			case "ItemHeart":
-		        // Going past maxRevivals turns the hearts into a 3000-point bonus and resets the
-		        // count to 0.
+		        // Going past maxRevivals keeps the hearts full and pays a 3000-point bonus.
 		        if (++this.revivals > this.maxRevivals) {
-		            this.revivals = 0;
+		            this.revivals = this.maxRevivals;
                     this.points += 3000;
                     this.bird.ShowTip(5);
 		        }
@@ -561,7 +560,17 @@ public class Global : MonoBehaviour {
         this.bottom.SetSprites(this.bottoms);
         ResetGame();
         SubmitInstall();
+        StartCoroutine(CheckUpdateProc());
 	}
+
+    private IEnumerator CheckUpdateProc() {
+        // The latest version sits beside the .apk that UpdateConfirm opens.
+        WWW request = new WWW(this.updateUrl + "/" + this.gameName + "/version");
+        yield return request;
+        if (string.IsNullOrEmpty(request.error) && request.text.Trim() != this.gameVersion) {
+            this.updatePrompt.gameObject.SetActive(true);
+        }
+    }
 
     private byte[] JsonToPacket(JSONObject obj) {
         // The verification key is appended to the JSON and the SHA-1 is taken over both. The

@@ -111,7 +111,7 @@ public class ObjectPool : MonoBehaviour {
 	public static void Prefill(GameObject template, int count) {
 		var bucket = GetBucket(template);
 		// Tops up until the bucket holds at least count idle instances. It never removes any.
-		while (count-- > bucket.Count) {
+		while (bucket.Count < count) {
 			var ret = (GameObject)Instantiate(template);
 			objects[ret] = template;
 			ret.transform.parent = root;

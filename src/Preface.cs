@@ -1,6 +1,7 @@
 using UnityEngine;
 
 public class Preface : MonoBehaviour {
+	public ProgressBar progressBar;
 	AsyncOperation loadingOperation;
 
 	// Use this for initialization
@@ -8,5 +9,9 @@ public class Preface : MonoBehaviour {
 		Screen.showCursor = false;
 		// Starts loading the "play" scene in the background.
 		loadingOperation = Application.LoadLevelAsync("play");
+	}
+
+	void Update () {
+		progressBar.progress = loadingOperation.progress;
 	}
 }

@@ -29,7 +29,7 @@ public static class Utilities {
 		if (val >= 0)
 			return val % range;
 		else
-			return range - 1 - (val + 1) % range;
+			return range - 1 - (-val - 1) % range;
 	}
 
 	/// <summary>
