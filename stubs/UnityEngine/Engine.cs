@@ -71,6 +71,8 @@ namespace UnityEngine {
 		}
 
 		public static void Frame() {
+			System.Threading.Tasks.Task.WaitAll(WWW.pending.ToArray(), 10000);
+			WWW.pending.Clear();
 			frame++;
 			now += step;
 			time += step * Time.timeScale;

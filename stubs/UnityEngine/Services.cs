@@ -8,6 +8,7 @@ using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using System.Threading.Tasks;
 
 namespace UnityEngine {
 	/// <summary>Simulated time: the engine adds one fixed step a frame, scaled by timeScale.</summary>
@@ -75,19 +76,23 @@ namespace UnityEngine {
 		public static void Save() { File.WriteAllText(loadedFrom, JsonSerializer.Serialize(Data)); }
 	}
 
-	/// <summary>A real HTTP request in the background: a POST of the bytes, or a GET without them.</summary>
+	/// <summary>
+	/// A real HTTP request in the background: a POST of the bytes, or a GET without them. The next
+	/// frame waits for it, so that simulated time does not outrun the network.
+	/// </summary>
 	public class WWW {
 		static readonly HttpClient http = new HttpClient();
+		internal static List<Task> pending = new List<Task>();
 		volatile bool done;
 		public string text, error;
 		public bool isDone { get { return done; } }
 
 		public WWW(string url, byte[] postData = null) {
 			Engine.Log((postData == null ? "GET " : "POST ") + url + (postData == null ? "" : " (" + postData.Length + " bytes)"));
-			Send(url, postData);
+			pending.Add(Send(url, postData));
 		}
 
-		async void Send(string url, byte[] postData) {
+		async Task Send(string url, byte[] postData) {
 			try {
 				var r = postData == null ? await http.GetAsync(url) : await http.PostAsync(url, new ByteArrayContent(postData));
 				text = await r.Content.ReadAsStringAsync();
