@@ -105,6 +105,7 @@ public static class Scenes {
 		global.background = Scroll("background", 2, 1, 18, 20, -10, 0);
 		global.top = Scroll("top", 4, 1, 9, 3, 8.5f, 1);
 		global.bottom = Scroll("bottom", 4, 1, 9, 3, -8.5f, 1);
+		global.background.speedFactor = 0.5f;
 		global.top.speedFactor = 1;
 		global.bottom.speedFactor = 1;
 		global.fader = Picture("Fader", null).gameObject.AddComponent<Fader>();
@@ -334,12 +335,17 @@ public static class Scenes {
 		return prompt;
 	}
 
+	static T Enemy<T>(string name, int index, Transform holder) where T : FlowObject {
+		var enemy = Add<T>(name + index, holder);
+		enemy.index = index;
+		enemy.replaceable = true;
+		enemy.gameObject.layer = LayerMask.NameToLayer("Enemy");
+		enemy.gameObject.AddComponent<CircleCollider2D>().radius = 1.5f + index * 0.5f;
+		return enemy;
+	}
+
 	static EnemyCloud Cloud(int index, Transform holder) {
-		var cloud = Add<EnemyCloud>("EnemyCloud" + index, holder);
-		cloud.index = index;
-		cloud.replaceable = true;
-		cloud.gameObject.layer = LayerMask.NameToLayer("Enemy");
-		cloud.gameObject.AddComponent<CircleCollider2D>().radius = 1.5f + index * 0.5f;
+		var cloud = Enemy<EnemyCloud>("EnemyCloud", index, holder);
 		cloud.body = Picture("cloudBody" + index, cloud.transform);
 		cloud.body.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
 		cloud.lightningStruck = Art("cloudStruck" + index);
@@ -347,11 +353,7 @@ public static class Scenes {
 	}
 
 	static EnemyFruit Fruit(int index, Transform holder) {
-		var fruit = Add<EnemyFruit>("EnemyFruit" + index, holder);
-		fruit.index = index;
-		fruit.replaceable = true;
-		fruit.gameObject.layer = LayerMask.NameToLayer("Enemy");
-		fruit.gameObject.AddComponent<CircleCollider2D>().radius = 1.5f + index * 0.5f;
+		var fruit = Enemy<EnemyFruit>("EnemyFruit", index, holder);
 		fruit.frontPart = Picture("fruitFront" + index, fruit.transform).gameObject.AddComponent<Rigidbody2D>();
 		fruit.backPart = Picture("fruitBack" + index, fruit.transform).gameObject.AddComponent<Rigidbody2D>();
 		fruit.frontPart.isKinematic = fruit.backPart.isKinematic = true;
