@@ -12,7 +12,6 @@ namespace UnityEngine {
 	public static class Engine {
 		public static float step = 1f / 60;
 		public static float now;
-		public static int frame;
 		public static string prefsPath = "prefs.json";
 		public static bool echo;
 		public static bool quit;
@@ -20,6 +19,7 @@ namespace UnityEngine {
 		public static List<string> layers = new List<string> { "Default" };
 
 		internal static float time;
+		internal static int frame;
 		internal static int building;
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
