@@ -87,10 +87,7 @@ namespace UnityEngine {
 
 		public string text {
 			get { return _text; }
-			set {
-				if (_text != value) Engine.Log(name + " text \"" + value + "\"");
-				_text = value;
-			}
+			set { _text = Engine.Text(this, _text, value); }
 		}
 	}
 
@@ -99,10 +96,7 @@ namespace UnityEngine {
 
 		public string text {
 			get { return _text; }
-			set {
-				if (_text != value) Engine.Log(name + " text \"" + value + "\"");
-				_text = value;
-			}
+			set { _text = Engine.Text(this, _text, value); }
 		}
 	}
 

@@ -156,6 +156,12 @@ namespace UnityEngine {
 			if (echo) Console.WriteLine(line);
 		}
 
+		/// <summary>A text set on a TextMesh or GUIText: logged when it changes.</summary>
+		internal static string Text(Component c, string old, string value) {
+			if (old != value) Log(c.name + " text \"" + value + "\"");
+			return value;
+		}
+
 		/// <summary>After a change of activeSelf or parent: logs show or hide, then wakes, enables or disables.</summary>
 		internal static void Changed(GameObject go, bool before) {
 			if (go.destroyed) return;
