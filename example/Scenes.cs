@@ -172,7 +172,7 @@ public static class Scenes {
 		global.keyCancel = Key(KeyCode.Escape);
 		global.updateUrl = settings.updateUrl;
 		global.statUrl = settings.statUrl;
-		global.gameName = "skybird";
+		global.gameName = "game";
 		global.gameVersion = "1.0";
 		global.verifKey = settings.key;
 

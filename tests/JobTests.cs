@@ -240,7 +240,7 @@ public class JobTests {
 		Game.Load("play", settings);
 		server.Stop();
 		string[] lines = output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
-		string install = "POST /install {\"game\":\"skybird\",\"version\":\"1.0\",\"terminal\":\"" + SystemInfo.deviceUniqueIdentifier + "\"} checksum ok";
+		string install = "POST /install {\"game\":\"game\",\"version\":\"1.0\",\"terminal\":\"" + SystemInfo.deviceUniqueIdentifier + "\"} checksum ok";
 		Assert.Equal(new[] { install, install }, lines.Where(l => l.Contains("/install")));
 		Assert.Matches("^POST /play .*\"score\":[0-9]+,\"time\":[0-9]+} checksum ok$", lines.Single(l => l.Contains("/play")));
 	}
@@ -255,7 +255,7 @@ public class JobTests {
 		Game.Key(KeyCode.DownArrow);
 		Assert.Same(Game.Cover.title.startHover, Game.Cover.title.start.sprite);
 		Game.Key(KeyCode.Return);
-		Assert.True(Game.Logged("open URL http://localhost:" + port + "/skybird/skybird.apk"));
+		Assert.True(Game.Logged("open URL http://localhost:" + port + "/game/game.apk"));
 		Assert.True(Engine.quit);
 		Game.Load("play", Game.Settings("http://localhost:" + port));
 		Game.Key(KeyCode.RightArrow);
