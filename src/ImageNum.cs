@@ -37,9 +37,9 @@ public class ImageNum : MonoBehaviour {
 		}
 
 		var pos = transform.position;
-		// Start at half the total width and step left, so the first digit collected sits
-		// rightmost.
-		pos.x = digits.Select(d => d.bounds.size.x).Sum() * 0.5f;
+		// Start half the total width right of the object and step left, so the first digit
+		// collected sits rightmost.
+		pos.x += digits.Select(d => d.bounds.size.x).Sum() * 0.5f;
 		foreach (var i in digits) {
 			i.transform.position = pos;
 			pos.x -= i.bounds.size.x;

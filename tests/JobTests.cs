@@ -1,7 +1,9 @@
 // One short test a job of ../shared/JOBS.md, each through the scenes the start builds.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -310,6 +312,15 @@ public class JobTests {
 		Global.it.StartCoroutine(Global.it.fader.FadeOut(0.5f));
 		Engine.Run(0.6f);
 		Assert.Equal(1f, ((SpriteRenderer)Global.it.fader.renderer).color.a);
+		SpriteRenderer glyph = new GameObject("glyph").AddComponent<SpriteRenderer>();
+		glyph.sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+		ImageNum number = new GameObject("number").AddComponent<ImageNum>();
+		number.glyphs = Enumerable.Repeat(glyph, 10).ToArray();
+		number.transform.position = new Vector3(5f, 0f, 0f);
+		number.value = 12;
+		Engine.Run(0.02f);
+		var digits = (List<SpriteRenderer>)typeof(ImageNum).GetField("digits", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(number);
+		Assert.Equal(new[] { 6f, 5f }, digits.Select(d => d.transform.position.x));
 	}
 
 	[Fact]
