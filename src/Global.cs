@@ -309,6 +309,7 @@ public class Global : MonoBehaviour {
             if (i.replaceable) {
                 FlowObject enmy = ObjectPool.Allocate<FlowObject>(this.enemies[i.index]);
                 enmy.transform.position = i.transform.position;
+                enmy.serial = i.serial;
                 newFlow.Add(enmy);
                 ObjectPool.Recycle(i);
             } else {
@@ -725,9 +726,9 @@ public class Global : MonoBehaviour {
 
     private float CalcTarget() {
         List<Gap> gaps = new List<Gap>();
-        // The enemies still ahead of the bird. The list is in HashSet order, so left[0] and
-        // left[1] only count as a pair when their serials match.
-        FlowObject[] left = flow.Where(o => !(o is Item) && o.transform.position.x - bird.transform.position.x > -0.5f).ToArray();
+        // The enemies still ahead of the bird, nearest (oldest serial) first and upper before
+        // lower, so left[0] and left[1] only count as a pair when their serials match.
+        FlowObject[] left = flow.Where(o => !(o is Item) && o.transform.position.x - bird.transform.position.x > -0.5f).OrderBy(o => o.serial).ThenByDescending(o => o.transform.position.y).ToArray();
         if (left.Length == 0) {
             gaps.Add(new Gap((this.birdTop + this.birdBottom) * 0.5f, 1f));
         } else if (left.Length >= 2 && left[0].serial == left[1].serial) {
