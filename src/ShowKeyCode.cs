@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class ShowKeyCode : MonoBehaviour {
 	private void OnGUI() {
-		// Shows the numeric key code only during a key press event, blank otherwise.
+		// Shows the numeric key code from a key press event until a key is released.
 		if (Event.current.type == EventType.KeyDown &&
 		    Event.current.keyCode != KeyCode.None)
 			guiText.text = ((int)Event.current.keyCode).ToString();
-		else
+		else if (Event.current.type == EventType.KeyUp)
 			guiText.text = string.Empty;
 	}
 }

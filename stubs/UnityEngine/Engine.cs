@@ -83,7 +83,7 @@ namespace UnityEngine {
 				keys.RemoveAt(0);
 				if (k.Item3 ? held.Add(k.Item2) : held.Remove(k.Item2)) (k.Item3 ? down : up).Add(k.Item2);
 			}
-			Event.current = new Event { type = down.Count > 0 ? EventType.KeyDown : EventType.Repaint, keyCode = down.FirstOrDefault() };
+			Event.current = new Event { type = down.Count > 0 ? EventType.KeyDown : up.Count > 0 ? EventType.KeyUp : EventType.Repaint, keyCode = down.Concat(up).FirstOrDefault() };
 			Physics();
 			foreach (var b in behaviours.ToList()) {
 				if (b.live && !b.started) {

@@ -31,7 +31,7 @@ namespace UnityEngine {
 		public static bool GetKeyUp(KeyCode key) { return Engine.up.Contains(key); }
 	}
 
-	public enum EventType { KeyDown = 4, Repaint = 7 }
+	public enum EventType { KeyDown = 4, KeyUp = 5, Repaint = 7 }
 
 	public class Event {
 		public static Event current { get; internal set; }
