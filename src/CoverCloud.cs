@@ -9,7 +9,7 @@ public class CoverCloud : MonoBehaviour {
 		// screen. For example, size 5, aspect 1.5 and extent 2 give 9.5.
 		amplitude
 			= Camera.main.orthographicSize * Camera.main.aspect
-			+ ((SpriteRenderer) base.renderer).bounds.extents.x;
+			+ renderer.bounds.extents.x;
 	}
 	
 	void OnEnable () {

@@ -10,7 +10,7 @@ public class ProgressBar : MonoBehaviour {
 
 	// Use this for initialization
 	void Start() {
-		barTex = (Texture2D)bar.sprite.texture;
+		barTex = bar.sprite.texture;
 		// The bar is moved so its left edge stays in place, because new sprites pivot at the left
 		// middle.
 		barOrigin = bar.transform.position.x - bar.sprite.bounds.extents.x;
