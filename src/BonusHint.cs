@@ -30,6 +30,6 @@ public class BonusHint : MonoBehaviour {
 			transform.localScale = Vector3.one * Mathf.Lerp(1, 2, p);
 		});
 		while (it.MoveNext()) yield return null;
-		ObjectPool.Recycle<BonusHint>(this);
+		ObjectPool.Recycle(this);
 	}
 }

@@ -164,30 +164,30 @@ public class Global : MonoBehaviour {
                 // Paired clouds appear only after 20 seconds of play, with a 10% chance each time.
                 // Both clouds get the same serial, and CalcTarget uses that to treat them as one
                 // obstacle.
-                if (UnityEngine.Time.time - this.startTime > 20f && UnityEngine.Random.value < 0.1f) {
-                	FlowObject upper = ObjectPool.Allocate<FlowObject>(this.enemies[ChooseEnemy()]);
+                if (Time.time - this.startTime > 20f && UnityEngine.Random.value < 0.1f) {
+                	FlowObject upper = ObjectPool.Allocate(this.enemies[ChooseEnemy()]);
                 	upper.transform.position = new Vector3(border, UnityEngine.Random.Range(0.5f, 8f), 0f);
                     upper.serial = enemySerial;
                 	this.flow.Add(upper);
-                    FlowObject lower = ObjectPool.Allocate<FlowObject>(this.enemies[ChooseEnemy()]);
+                    FlowObject lower = ObjectPool.Allocate(this.enemies[ChooseEnemy()]);
                     lower.transform.position = new Vector3(border, UnityEngine.Random.Range(-8f, -0.5f), 0f);
                     lower.serial = enemySerial;
                     this.flow.Add(lower);
                     (UnityEngine.Random.value > 0.5f? upper : lower).SendMessage("Raise");
                     AdjustGaps(upper.collider2D as CircleCollider2D, lower.collider2D as CircleCollider2D);
                 } else {
-                	FlowObject enmy = ObjectPool.Allocate<FlowObject>(this.enemies[ChooseEnemy()]);
+                	FlowObject enmy = ObjectPool.Allocate(this.enemies[ChooseEnemy()]);
                 	enmy.transform.position = new Vector3(border, UnityEngine.Random.Range(-8.0f, 8.0f), 0f);
                     enmy.serial = enemySerial;
                 	this.flow.Add(enmy);
                 }
                 enemySerial++;
             }
-            if (UnityEngine.Time.time > nextItem) {
+            if (Time.time > nextItem) {
                 // Items come further apart with each scene switch (0.2 s per switch), with plus or
                 // minus 3 s of jitter.
                 nextItem = Time.time + this.itemInterval + this.switches * 0.2f + UnityEngine.Random.Range(-3f, 3f);
-                FlowObject item = ObjectPool.Allocate<FlowObject>(this.items[UnityEngine.Random.Range(0, this.items.Length)]);
+                FlowObject item = ObjectPool.Allocate(this.items[UnityEngine.Random.Range(0, this.items.Length)]);
                 // The item is offset by its half width so it starts fully off screen.
                 item.transform.position = new Vector3(border + item.renderer.bounds.extents.x, UnityEngine.Random.Range(-7f, 7f), 0f);
             	this.flow.Add(item);
@@ -200,14 +200,14 @@ public class Global : MonoBehaviour {
         // Objects left over from a previous run are recycled before the flow starts, so no stale
         // objects stay in the set.
         foreach(FlowObject i in this.flow) {
-            ObjectPool.Recycle<FlowObject>(i);
+            ObjectPool.Recycle(i);
         }
         this.flow.Clear();
 
 		float border = Camera.main.orthographicSize * Camera.main.aspect + 2.0f;
 
 		while(true) {
-            float diff = this.flowSpeed * UnityEngine.Time.deltaTime;
+            float diff = this.flowSpeed * Time.deltaTime;
             this.distance += diff;
             List<FlowObject> passed = new List<FlowObject>();
 			foreach(FlowObject i in this.flow) {
@@ -253,7 +253,7 @@ public class Global : MonoBehaviour {
         this.bird.SetFlutter(false);
 		// If OK is already held when the bird arrives, it starts climbing straight away.
 		StartCoroutine("BirdMoveProc", this.keyOk.Active() && InputStack.Check(null));
-		this.startTime = UnityEngine.Time.time;
+		this.startTime = Time.time;
         this.scoreHint.gameObject.SetActive(true);
         this.state = OperationState.Playing;
 	}
@@ -290,7 +290,7 @@ public class Global : MonoBehaviour {
         OneShotSound.Play(this.birdDie, 1f);
         int score = this.CalcScore();
         // Whole seconds since BirdEnterProc finished. The value is truncated.
-        int time = (int)(UnityEngine.Time.time - this.startTime);
+        int time = (int)(Time.time - this.startTime);
         this.scorePanel.SetContents(score, time);
         yield return new WaitForSeconds(this.birdDie.length * 0.8f);
         OneShotSound.Play(this.gameOver, 1f);
@@ -307,7 +307,7 @@ public class Global : MonoBehaviour {
         HashSet<FlowObject> newFlow = new HashSet<FlowObject>();
         foreach(FlowObject i in this.flow) {
             if (i.replaceable) {
-                FlowObject enmy = ObjectPool.Allocate<FlowObject>(this.enemies[i.index]);
+                FlowObject enmy = ObjectPool.Allocate(this.enemies[i.index]);
                 enmy.transform.position = i.transform.position;
                 enmy.serial = i.serial;
                 newFlow.Add(enmy);
@@ -467,7 +467,7 @@ public class Global : MonoBehaviour {
 
     public void OnBirdHitFruit(EnemyFruit enemy) {
         enemy.Cut();
-        Transform cut = ObjectPool.Allocate<Transform>(this.cutting);
+        Transform cut = ObjectPool.Allocate(this.cutting);
         cut.transform.parent = enemy.transform;
         cut.transform.localPosition = Vector3.zero;
         // The cut effect scales from 1.5 for fruit index 0 up to 3 for the last fruit. This needs
@@ -625,7 +625,7 @@ public class Global : MonoBehaviour {
 
     public void ResetGame() {
         // Resume the game in case it was paused
-        UnityEngine.Time.timeScale = 1f;
+        Time.timeScale = 1f;
         OneShotSound.ClearAll();
         StopAllCoroutines();
         this.bird.CancelVoice();
@@ -646,7 +646,7 @@ public class Global : MonoBehaviour {
 
     public void RestartGame() {
         // Resume the game in case it was paused
-        UnityEngine.Time.timeScale = 1f;
+        Time.timeScale = 1f;
         OneShotSound.ClearAll();
         StopAllCoroutines();
         this.bird.CancelVoice();
@@ -832,14 +832,14 @@ public class Global : MonoBehaviour {
 
 	private int CalcScore() {
 		// Ten points per second alive plus the bonus points, never below 0.
-		return Mathf.Max(0, this.points + (int)((UnityEngine.Time.time - this.startTime) * 10f));
+		return Mathf.Max(0, this.points + (int)((Time.time - this.startTime) * 10f));
 	}
 
 	private IEnumerator BirdMoveProc(bool boost) {
         if (boost) {
             while(true) {
                 yield return null;
-                this.bird.transform.Translate(0f, this.birdSpeed * UnityEngine.Time.deltaTime, 0f);
+                this.bird.transform.Translate(0f, this.birdSpeed * Time.deltaTime, 0f);
             }
 		} else {
             Vector3 pos = bird.transform.position;
@@ -856,7 +856,7 @@ public class Global : MonoBehaviour {
             }
             while(true) {
                 yield return null;
-                this.bird.transform.Translate(0f, -this.birdSpeed * UnityEngine.Time.deltaTime, 0f);
+                this.bird.transform.Translate(0f, -this.birdSpeed * Time.deltaTime, 0f);
             }
         }
 	}
@@ -887,7 +887,7 @@ public class Global : MonoBehaviour {
                         bird.SetFlutter(false);
                     }
                     if (this.keyCancel.Down()) {
-                        UnityEngine.Time.timeScale = 0f;
+                        Time.timeScale = 0f;
                         OneShotSound.PauseAll();
                         this.audio.Pause();
                         this.pausePanel.gameObject.SetActive(true);
@@ -904,8 +904,8 @@ public class Global : MonoBehaviour {
 	}
 
     public void ResumeGame() {
-        if (UnityEngine.Time.timeScale == 0f) {
-            UnityEngine.Time.timeScale = 1f;
+        if (Time.timeScale == 0f) {
+            Time.timeScale = 1f;
             OneShotSound.ResumeAll();
             this.audio.Play();
         }
