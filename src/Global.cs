@@ -176,10 +176,10 @@ public class Global : MonoBehaviour {
                     (UnityEngine.Random.value > 0.5f? upper : lower).SendMessage("Raise");
                     AdjustGaps(upper.collider2D as CircleCollider2D, lower.collider2D as CircleCollider2D);
                 } else {
-                	FlowObject enmy = ObjectPool.Allocate(this.enemies[ChooseEnemy()]);
-                	enmy.transform.position = new Vector3(border, UnityEngine.Random.Range(-8.0f, 8.0f), 0f);
-                    enmy.serial = enemySerial;
-                	this.flow.Add(enmy);
+                	FlowObject enemy = ObjectPool.Allocate(this.enemies[ChooseEnemy()]);
+                	enemy.transform.position = new Vector3(border, UnityEngine.Random.Range(-8.0f, 8.0f), 0f);
+                    enemy.serial = enemySerial;
+                	this.flow.Add(enemy);
                 }
                 enemySerial++;
             }
@@ -307,10 +307,10 @@ public class Global : MonoBehaviour {
         HashSet<FlowObject> newFlow = new HashSet<FlowObject>();
         foreach(FlowObject i in this.flow) {
             if (i.replaceable) {
-                FlowObject enmy = ObjectPool.Allocate(this.enemies[i.index]);
-                enmy.transform.position = i.transform.position;
-                enmy.serial = i.serial;
-                newFlow.Add(enmy);
+                FlowObject enemy = ObjectPool.Allocate(this.enemies[i.index]);
+                enemy.transform.position = i.transform.position;
+                enemy.serial = i.serial;
+                newFlow.Add(enemy);
                 ObjectPool.Recycle(i);
             } else {
                 newFlow.Add(i);
@@ -468,8 +468,8 @@ public class Global : MonoBehaviour {
     public void OnBirdHitFruit(EnemyFruit enemy) {
         enemy.Cut();
         Transform cut = ObjectPool.Allocate(this.cutting);
-        cut.transform.parent = enemy.transform;
-        cut.transform.localPosition = Vector3.zero;
+        cut.parent = enemy.transform;
+        cut.localPosition = Vector3.zero;
         // The cut effect scales from 1.5 for fruit index 0 up to 3 for the last fruit. This needs
         // at least two fruit enemies, otherwise the division is by zero.
         cut.localScale = Mathf.Lerp(1.5f, 3f, (float)enemy.index / (this.fruitEnemies.Length - 1)) * Vector3.one;
